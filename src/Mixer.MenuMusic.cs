@@ -33,7 +33,7 @@ public sealed partial class Mixer
    button.gameObject.AddComponent<MusicButtonIcon>().Owner=this;
   }
   // Refreshed every tick so the text follows the config even if it is changed elsewhere.
-  TMPro.TextMeshProUGUI label=musicButtonRoot.GetComponentInChildren<TMPro.TextMeshProUGUI>();label.text=menuMusicMuted.Value?"МУЗЫКА: ВЫКЛ":"МУЗЫКА: ВКЛ";label.rectTransform.offsetMin=new Vector2(48f,0f);label.fontSize=19f;
+  TMPro.TextMeshProUGUI label=musicButtonRoot.GetComponentInChildren<TMPro.TextMeshProUGUI>(true);label.text=menuMusicMuted.Value?"МУЗЫКА: ВЫКЛ":"МУЗЫКА: ВКЛ";label.rectTransform.offsetMin=new Vector2(48f,0f);label.fontSize=19f;
   // Shown only while the main menu buttons are visible.
   musicButtonRoot.SetActive(menu.menuButtons!=null&&menu.menuButtons.activeInHierarchy);
  }

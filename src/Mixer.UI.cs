@@ -61,7 +61,7 @@ public sealed partial class Mixer
   voiceToggle=Button("Голос мёртвых: "+(cleanDeadVoice.Value?"чистый":"обычный"),panel,font,()=>{cleanDeadVoice.Value=!cleanDeadVoice.Value;voiceToggle.GetComponentInChildren<TMPro.TextMeshProUGUI>().text="Голос мёртвых: "+(cleanDeadVoice.Value?"чистый":"обычный");ApplyGains();});
   RectTransform voiceRect=(RectTransform)voiceToggle.transform;
   voiceRect.anchorMin=new Vector2(.48f,1f);voiceRect.anchorMax=Vector2.one;voiceRect.offsetMin=new Vector2(0,-52);voiceRect.offsetMax=new Vector2(-20,-14);
-  voiceToggle.GetComponentInChildren<TMPro.TextMeshProUGUI>().fontSize=17f;
+  voiceToggle.GetComponentInChildren<TMPro.TextMeshProUGUI>(true).fontSize=17f;
   // Back saves immediately instead of waiting for the debounce.
   Button close=Button("НАЗАД",panel,font,()=>{modal.gameObject.SetActive(false);SaveLevels();});RectTransform closeRect=(RectTransform)close.transform;closeRect.anchorMin=Vector2.zero;closeRect.anchorMax=new Vector2(.45f,0);closeRect.offsetMin=new Vector2(20,14);closeRect.offsetMax=new Vector2(0,56);
   // Reset sets every group, including voice, to 1. The master volume is left as it is.

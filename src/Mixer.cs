@@ -131,7 +131,7 @@ public sealed partial class Mixer
     {
         // Only the master volume option gets the mixer entry. Options inside the mixer's own UI
         // are skipped.
-        if (option == null || option.optionType != SettingsOptionType.MasterVolume ||
+        if (option == null || !option.isActiveAndEnabled || option.optionType != SettingsOptionType.MasterVolume ||
             option.GetComponentInParent<MixerOwnedUI>() != null) return;
         MixerMarker m = option.GetComponent<MixerMarker>();
         // Already built and both objects still alive; a destroyed entry or panel compares equal to
