@@ -36,7 +36,7 @@ public sealed partial class Mixer
   if(dissonance||text.Contains("voicechat")||text.Contains("voiceplayer"))return 0;if(enemy)return 6;if(terminal)return 3;if(text.Contains("music")||text.Contains("boombox")||text.Contains("radio"))return 1;
   // Named engine sources, or any name containing "engine", count as engine. Everything else on the
   // vehicle is category 5.
-  if(vehicle){VehicleController vehicle2=source.GetComponentInParent<VehicleController>();if(vehicle2!=null&&(source==vehicle2.engineAudio1||source==vehicle2.engineAudio2||source==vehicle2.vehicleEngineAudio))return 4;return text.Contains("engine")?4:5;}
+  if(vehicle){VehicleController controller=source.GetComponentInParent<VehicleController>();if(controller!=null&&(source==controller.engineAudio1||source==controller.engineAudio2||source==controller.vehicleEngineAudio))return 4;return text.Contains("engine")?4:5;}
   if(text.Contains("footstep")||text.Contains("footsteps"))return 8;if(text.Contains("terminal"))return 3;if(source.GetComponentInParent<GrabbableObject>()!=null||text.Contains("item")||text.Contains("shovel"))return 9;if(hangar||text.Contains("ship")||text.Contains("hangar"))return 2;if(text.Contains("ambien")||text.Contains("wind")||text.Contains("rain")||text.Contains("thunder")||text.Contains("weather"))return 7;return 10;
  }
 }

@@ -25,7 +25,7 @@ public sealed partial class Mixer
     // already stripped state.
     if(!dryVoices.TryGetValue(voice,out VoiceState state))
     {
-     state=new VoiceState{Group=voice.outputAudioMixerGroup,Listener=voice.bypassListenerEffects,
+     state=new VoiceState{Group=voice.outputAudioMixerGroup,BypassListener=voice.bypassListenerEffects,
       Occlusion=voice.GetComponent<OccludeAudio>(),Low=voice.GetComponent<AudioLowPassFilter>(),
       High=voice.GetComponent<AudioHighPassFilter>(),Reverb=voice.GetComponent<AudioReverbFilter>(),
       Echo=voice.GetComponent<AudioEchoFilter>()};
@@ -52,7 +52,7 @@ public sealed partial class Mixer
  }
  private void RestoreVoice(AudioSource source,VoiceState state)
  {
-  if(source==null)return;source.outputAudioMixerGroup=state.Group;source.bypassListenerEffects=state.Listener;
+  if(source==null)return;source.outputAudioMixerGroup=state.Group;source.bypassListenerEffects=state.BypassListener;
   if(state.Occlusion!=null)state.Occlusion.enabled=state.OcclusionEnabled;
   if(state.Low!=null)state.Low.enabled=state.LowEnabled;if(state.High!=null)state.High.enabled=state.HighEnabled;
   if(state.Reverb!=null)state.Reverb.enabled=state.ReverbEnabled;if(state.Echo!=null)state.Echo.enabled=state.EchoEnabled;

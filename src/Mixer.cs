@@ -31,7 +31,7 @@ public sealed partial class Mixer
     {
         public Transform Parent;
         public AudioClip Clip;
-        public AudioMixerGroup Mixer;
+        public AudioMixerGroup Group;
         public int Category;
     }
 
@@ -42,7 +42,7 @@ public sealed partial class Mixer
     private sealed class VoiceState
     {
         internal AudioMixerGroup Group;
-        internal bool Listener;
+        internal bool BypassListener;
         internal OccludeAudio Occlusion;
         internal bool OcclusionEnabled;
         internal AudioLowPassFilter Low;
@@ -203,9 +203,9 @@ public sealed partial class Mixer
         {
             AudioSource source = pendingSources.Dequeue(); if (source == null) continue;
             if (!source.gameObject.scene.IsValid()) continue;
-            if (!sourceInfo.TryGetValue(source, out SourceInfo info) || info.Parent != source.transform.parent || info.Clip != source.clip || info.Mixer != source.outputAudioMixerGroup)
+            if (!sourceInfo.TryGetValue(source, out SourceInfo info) || info.Parent != source.transform.parent || info.Clip != source.clip || info.Group != source.outputAudioMixerGroup)
             {
-                info = new SourceInfo { Parent = source.transform.parent, Clip = source.clip, Mixer = source.outputAudioMixerGroup, Category = Category(source) };
+                info = new SourceInfo { Parent = source.transform.parent, Clip = source.clip, Group = source.outputAudioMixerGroup, Category = Category(source) };
                 sourceInfo[source] = info;
             }
         }
