@@ -27,15 +27,15 @@ public sealed partial class Mixer
   if(buttonRect.rect.height<36f)buttonRect.sizeDelta=new Vector2(buttonRect.sizeDelta.x,42f);
   button.transform.SetAsLastSibling();
   // Without a canvas the entry button is removed and nothing else is built.
-  Canvas usableCanvas=option.GetComponentInParent<Canvas>();if(usableCanvas==null){Destroy(button.gameObject);return;}
+  Canvas canvas=option.GetComponentInParent<Canvas>();if(canvas==null){Destroy(button.gameObject);return;}
   // The font size is divided by the canvas scale factor, with the divisor clamped at 0.1. A scale
   // factor of 2 gives size 10.
-  usableCanvas=usableCanvas.rootCanvas;Canvas parentCanvas=usableCanvas;button.GetComponentInChildren<TMPro.TextMeshProUGUI>().fontSize=20f/Mathf.Max(.1f,usableCanvas.scaleFactor);
-  buttonRect.sizeDelta=new Vector2(buttonRect.sizeDelta.x,Mathf.Max(sliderRect.rect.height,30f/Mathf.Max(.1f,usableCanvas.scaleFactor)));
+  canvas=canvas.rootCanvas;button.GetComponentInChildren<TMPro.TextMeshProUGUI>().fontSize=20f/Mathf.Max(.1f,canvas.scaleFactor);
+  buttonRect.sizeDelta=new Vector2(buttonRect.sizeDelta.x,Mathf.Max(sliderRect.rect.height,30f/Mathf.Max(.1f,canvas.scaleFactor)));
 
   // Created under the root canvas to pick up layout, then detached to the scene root with its own
   // overlay canvas so it draws above the game UI.
-  RectTransform modal=Rect("SoundMixerModal",parentCanvas.transform,Vector2.zero,Vector2.one,Vector2.zero,Vector2.zero);
+  RectTransform modal=Rect("SoundMixerModal",canvas.transform,Vector2.zero,Vector2.one,Vector2.zero,Vector2.zero);
   modal.gameObject.AddComponent<MixerOwnedUI>();
   modal.gameObject.SetActive(false);uiRoots.Add(modal.gameObject);
   modal.SetParent(null,false);
@@ -47,7 +47,7 @@ public sealed partial class Mixer
   modalCanvas.pixelPerfect=true;
   modal.gameObject.AddComponent<GraphicRaycaster>();
   modal.gameObject.AddComponent<Image>().color=new Color(0,0,0,.65f);
-  MixerModalGuard guard=modal.gameObject.AddComponent<MixerModalGuard>();guard.Root=parentCanvas.transform;
+  MixerModalGuard guard=modal.gameObject.AddComponent<MixerModalGuard>();guard.Root=canvas.transform;
   // Capped at 90% × 85% of the screen. At 1280×720 that gives 800×612.
   RectTransform panel=Rect("LCM_AudioSettings",modal,new Vector2(.5f,.5f),new Vector2(.5f,.5f),Vector2.zero,Vector2.zero);panel.sizeDelta=new Vector2(Mathf.Min(800f,Screen.width*.9f),Mathf.Min(660f,Screen.height*.85f));
   panel.localScale=Vector3.one;
