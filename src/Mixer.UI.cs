@@ -52,10 +52,8 @@ public sealed partial class Mixer
   RectTransform panel=Rect("LCM_AudioSettings",modal,new Vector2(.5f,.5f),new Vector2(.5f,.5f),Vector2.zero,Vector2.zero);panel.sizeDelta=new Vector2(Mathf.Min(800f,Screen.width*.9f),Mathf.Min(660f,Screen.height*.85f));
   panel.localScale=Vector3.one;
   uiRoots.Add(panel.gameObject);panel.gameObject.AddComponent<Image>().color=new Color(.025f,.02f,.015f,.995f);
-  TMPro.TextMeshProUGUI title=Label("ЗВУК / МИКШЕР",panel,font,25f);
-  title.rectTransform.anchorMin=new Vector2(0,1);title.rectTransform.anchorMax=Vector2.one;title.rectTransform.offsetMin=new Vector2(24,-58);title.rectTransform.offsetMax=new Vector2(-24,-12);
-  title.rectTransform.anchorMax=new Vector2(.48f,1f);
-  title.fontSize=22f;
+  TMPro.TextMeshProUGUI title=Label("ЗВУК / МИКШЕР",panel,font,22f);
+  title.rectTransform.anchorMin=new Vector2(0,1);title.rectTransform.anchorMax=new Vector2(.48f,1f);title.rectTransform.offsetMin=new Vector2(24,-58);title.rectTransform.offsetMax=new Vector2(-24,-12);
   // Declared first so the click lambda can capture it.
   Button voiceToggle=null;
   voiceToggle=Button("Голос мёртвых: "+(cleanDeadVoice.Value?"чистый":"обычный"),panel,font,()=>{cleanDeadVoice.Value=!cleanDeadVoice.Value;voiceToggle.GetComponentInChildren<TMPro.TextMeshProUGUI>().text="Голос мёртвых: "+(cleanDeadVoice.Value?"чистый":"обычный");ApplyGains();});
