@@ -8,5 +8,4 @@ public sealed partial class Mixer
  /// </summary>
  internal void TickOnce(){if(updateFrame==Time.frameCount)return;updateFrame=Time.frameCount;try{UpdateCore();}catch(System.Exception error){Report(error);}}
  internal void LateOnce(){if(lateFrame==Time.frameCount)return;lateFrame=Time.frameCount;try{LateCore();}catch(System.Exception error){Report(error);}}
- private void LateUpdate(){LateOnce();}
 }

@@ -99,8 +99,6 @@ public sealed partial class Mixer
     }
 
     private static void Destroy(UnityEngine.Object target) => UnityEngine.Object.Destroy(target);
-    private static void DestroyImmediate(UnityEngine.Object target) => UnityEngine.Object.DestroyImmediate(target);
-    private static T Instantiate<T>(T target, Transform parent) where T : UnityEngine.Object => UnityEngine.Object.Instantiate(target, parent);
     private static void DontDestroyOnLoad(UnityEngine.Object target) => UnityEngine.Object.DontDestroyOnLoad(target);
 
     private void Initialize()
@@ -151,8 +149,6 @@ public sealed partial class Mixer
         loggedError = true;
         Logger.LogError(error);
     }
-
-    private void Update() => TickOnce();
 
     private void UpdateCore()
     {
