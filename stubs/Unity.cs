@@ -45,7 +45,7 @@ namespace UnityEngine
         {
             GameObject source = original as GameObject ?? ((Component)(object)original).gameObject;
             GameObject copy = source.Clone(parent);
-            foreach (GameObject g in copy.Tree(true)) foreach (MonoBehaviour m in g.GetComponents<MonoBehaviour>()) { m.Send("Awake"); if (m.isActiveAndEnabled) m.Send("OnEnable"); }
+            foreach (GameObject g in copy.Tree(true)) foreach (MonoBehaviour m in g.GetComponents<MonoBehaviour>()) m.Wake();
             return original is GameObject ? (T)(object)copy : (T)(object)copy.components[source.components.IndexOf((Component)(object)original)];
         }
 
@@ -96,7 +96,7 @@ namespace UnityEngine
         void Attach(Component c)
         {
             c.gameObject = this; components.Add(c);
-            if (c is MonoBehaviour m) { m.Send("Awake"); if (m.isActiveAndEnabled) m.Send("OnEnable"); }
+            if (c is MonoBehaviour m) m.Wake();
         }
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type) { Component c = (Component)Activator.CreateInstance(type); Attach(c); return c; }
@@ -138,6 +138,8 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
+        /// <summary>Awake, then OnEnable if active and enabled, as when the behaviour comes into the scene.</summary>
+        internal void Wake() { Send("Awake"); if (isActiveAndEnabled) Send("OnEnable"); }
         /// <summary>Calls the named message method if the behaviour has one; an exception is written to the console.</summary>
         internal void Send(string message)
         {
